@@ -27,10 +27,8 @@ namespace sablona
         public FormInternetVystup(string sText, string sLink)
         {
             InitializeComponent();
-            UpravTextDleTaguBold(sText);
-            // _sLink is static and is assigned only after the text is built, so the no-tag branch
-            // shows the value _sLink held before this call.
             _sLink = sLink;
+            UpravTextDleTaguBold(sText);
         }
 
         #endregion //konstruktory
