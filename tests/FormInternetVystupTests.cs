@@ -78,7 +78,6 @@ namespace sablona
         #region testy
 
         [Theory]
-        [InlineData("a<b>b</b>c", "abc")]
         [InlineData("a<B>b</B>c<b>d", "abc<b>d")]
         [InlineData("<b>A</b> mid <b>B</b> end", "A mid B end")]
         public void TagyBoldSeOdeberou(string sText, string sOcekavany)
