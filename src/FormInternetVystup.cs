@@ -46,14 +46,15 @@ namespace sablona
                 int j = 0;
                 if (i != -1)
                     j = s.IndexOf(sBoldUzaviraciTag, i);
-                // Each opening tag is paired with the next closing tag found. The loop stops as
-                // soon as either search runs out, so unmatched tags stay as plain text.
+                // Each opening tag is paired with the next closing tag after it and after the last
+                // pair. The loop stops as soon as either search runs out, so unmatched tags stay as
+                // plain text.
                 while (i != -1 && j != -1)
                 {
                     _rep = new KeyValuePair<int, int>(i, j);
                     _list.Add(_rep);
                     i = s.IndexOf(sBoldPocatecniTag, i + sBoldPocatecniTag.Length);
-                    j = s.IndexOf(sBoldUzaviraciTag, j + sBoldUzaviraciTag.Length);
+                    j = s.IndexOf(sBoldUzaviraciTag, Math.Max(i, j + sBoldUzaviraciTag.Length));
                 }
                 // When the text starts with a tag, each pass appends the plain text up to the next
                 // pair. Otherwise each pass appends the plain text from last_j up to its own tag.
