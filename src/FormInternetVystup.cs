@@ -88,8 +88,7 @@ namespace sablona
                     }
                     Count++;
                 }
-                // This appends whatever follows the last closing tag. In the example it starts at
-                // 5 + 4 = 9 and gives "c".
+                // This appends whatever follows the last closing tag.
                 if (_list.Count > 0)
                     richTextBox1.SelectedText = sText.Substring(_list[_list.Count - 1].Value + sBoldUzaviraciTag.Length,
                         sText.Length - (_list[_list.Count - 1].Value + sBoldUzaviraciTag.Length));
